@@ -1,0 +1,7 @@
+namespace Mirero.Saas.Weixin.Share
+{
+    public class TextMessage :  BaseMessage
+    {
+        public string Content;
+    }
+}
