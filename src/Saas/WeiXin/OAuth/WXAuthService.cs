@@ -122,7 +122,7 @@ namespace Saas.Weixin.OAuth
         public async Task<WechatUserInfo> GetWechatInfo(string openId)
         {
             var token = await GetWeiXinTokenAsync();
-            var url = $"https://api.weixin.qq.com/cgi-bin/user/info?access_token={token}&openid={openId}&lang=zh_CN";
+            var url = $"{Senparc.Weixin.Config.ApiMpHost}/cgi-bin/user/info?access_token={token}&openid={openId}&lang=zh_CN";
             return await Senparc.Weixin.CommonAPIs.CommonJsonSend.SendAsync<WechatUserInfo>(null, url);
         }
 
@@ -150,7 +150,7 @@ namespace Saas.Weixin.OAuth
         /// <returns></returns>
         private async Task<QrTicket> QrCode(object obj, string acceaaToken)
         {
-            string url = string.Format("https://api.weixin.qq.com/cgi-bin/qrcode/create?access_token={0}", acceaaToken);
+            string url = string.Format("{0}/cgi-bin/qrcode/create?access_token={1}", Senparc.Weixin.Config.ApiMpHost, acceaaToken);
             return await Senparc.Weixin.CommonAPIs.CommonJsonSend.SendAsync<QrTicket>(null, url, obj, Senparc.Weixin.CommonJsonSendType.POST);
         }
         /// <summary>
@@ -161,7 +161,7 @@ namespace Saas.Weixin.OAuth
         /// <returns></returns>
         private async Task<MessageResult> SendUserMessage(object obj, string acceaaToken)
         {
-            var url = string.Format("https://api.weixin.qq.com/cgi-bin/message/custom/send?access_token={0}", acceaaToken);
+            var url = string.Format("{0}/cgi-bin/message/custom/send?access_token={1}", Senparc.Weixin.Config.ApiMpHost, acceaaToken);
             return await Senparc.Weixin.CommonAPIs.CommonJsonSend.SendAsync<MessageResult>(null, url, obj, Senparc.Weixin.CommonJsonSendType.POST);
         }
         #endregion

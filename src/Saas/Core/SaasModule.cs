@@ -1,0 +1,11 @@
+using Abp.Modules;
+
+namespace Saas.Core
+{
+    /// <summary>
+    /// Saas 核心模块
+    /// </summary>
+    public class SaasModule : AbpModule
+    {
+    }
+}
