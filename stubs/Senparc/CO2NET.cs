@@ -19,16 +19,11 @@ namespace Senparc.CO2NET
     public static class RegisterServiceExtensions
     {
         /// <summary>
-        /// Starts the global cache in memory; with redisNow it goes to Redis at once instead.
+        /// Starts the global cache in memory, until Register.UseKeyValueRedisNow() moves it to Redis.
         /// </summary>
         public static RegisterService UseSenparcGlobal(this RegisterService registerService, bool redisNow, string redisConfiguration = null)
         {
             KeyValueCache.Global = new KeyValueCache(null);
-            if (redisNow)
-            {
-                Cache.Redis.Register.SetConfigurationOption(redisConfiguration ?? registerService.SenparcSetting.Cache_Redis_Configuration);
-                Cache.Redis.Register.UseKeyValueRedisNow();
-            }
             return registerService;
         }
     }
@@ -38,11 +33,9 @@ namespace Senparc.CO2NET.RegisterServices
 {
     public class RegisterService
     {
-        public SenparcSetting SenparcSetting { get; private set; }
-
         public static RegisterService Start(SenparcSetting senparcSetting)
         {
-            return new RegisterService { SenparcSetting = senparcSetting };
+            return new RegisterService();
         }
     }
 

@@ -78,11 +78,11 @@ namespace WeixinApi
 
             app.MapGet("/sns/oauth2/access_token", (string appid, string secret, string code) =>
             {
-                var code1 = Check(code, "code");
+                var issued = Check(code, "code");
                 return AppError(appid, secret)
-                    ?? (code1 == null || code1[1] != appid ? Error(40029, "invalid code")
+                    ?? (issued == null || issued[1] != appid ? Error(40029, "invalid code")
                     : !usedCodes.TryAdd(code, true) ? Error(40163, "code been used")
-                    : Results.Json(new { access_token = Issue(7200, "sns", appid, code1[2]), expires_in = 7200, openid = code1[2], scope = "snsapi_userinfo" }));
+                    : Results.Json(new { access_token = Issue(7200, "sns", appid, issued[2]), expires_in = 7200, openid = issued[2], scope = "snsapi_userinfo" }));
             });
 
             app.MapGet("/sns/userinfo", (string access_token, string openid) =>
