@@ -54,69 +54,69 @@ namespace Mirero.Saas
             {
                 try
                 {
-                    var openIdId = await UserProviderKey.GetProviderUserKeyAsync(userNotification.TenantId, userNotification.UserId);
-                    if (string.IsNullOrEmpty(openIdId))
+                    var openId = await UserProviderKey.GetProviderUserKeyAsync(userNotification.TenantId, userNotification.UserId);
+                    if (string.IsNullOrEmpty(openId))
                     {
                         continue;
                     }
                     if (userNotification.Notification.Data is BillNotificationData)
                     {
-                        BillNotificationData temp = (BillNotificationData)userNotification.Notification.Data;
-                        var url = temp.LinkUrl;
-                        var value = url.WeltenexReplace(new Dictionary<string, string>{
+                        BillNotificationData billData = (BillNotificationData)userNotification.Notification.Data;
+                        var url = billData.LinkUrl;
+                        var linkUrl = url.WeltenexReplace(new Dictionary<string, string>{
                                    {"MssageLinkHost",_weltenexSendTemplateMessageService.MssageLinkHost},
                                    {"NoticeId",userNotification.Id.ToString()},
                                    {"TenantId",userNotification.TenantId.ToString()},
                                    {"UserId",userNotification.UserId.ToString()}
                                 });
-                        switch (temp.NotificationType)
+                        switch (billData.NotificationType)
                         {
                             case "Saved":
                                 await _weltenexSendTemplateMessageService.SendAuditNotificationMessage(
-                                openIdId,
-                                value,
+                                openId,
+                                linkUrl,
                                 new AuditNotificationTemplateData()
                                 {
-                                    character_string2 = new TemplateDataItem(temp.BillNo, "#173177"),
-                                    thing3 = new TemplateDataItem(temp.BillName, "#173177"),
-                                    thing5 = new TemplateDataItem(temp.CreateUserName, "#173177"),
+                                    character_string2 = new TemplateDataItem(billData.BillNo, "#173177"),
+                                    thing3 = new TemplateDataItem(billData.BillName, "#173177"),
+                                    thing5 = new TemplateDataItem(billData.CreateUserName, "#173177"),
                                 });
                                 break;
 
                             case "Created":
                                 await _weltenexSendTemplateMessageService.SendAuditNotificationMessage(
-                                openIdId,
-                                value,
+                                openId,
+                                linkUrl,
                                 new AuditNotificationTemplateData()
                                 {
-                                    character_string2 = new TemplateDataItem(temp.BillNo, "#173177"),
-                                    thing3 = new TemplateDataItem(temp.BillName, "#173177"),
-                                    thing5 = new TemplateDataItem(temp.CreateUserName, "#173177"),
+                                    character_string2 = new TemplateDataItem(billData.BillNo, "#173177"),
+                                    thing3 = new TemplateDataItem(billData.BillName, "#173177"),
+                                    thing5 = new TemplateDataItem(billData.CreateUserName, "#173177"),
                                 });
                                 break;
 
                             case "Audited":
                                 await _weltenexSendTemplateMessageService.SendAuditResultMessage(
-                                openIdId,
-                                value,
+                                openId,
+                                linkUrl,
                                 new AuditResultTemplateData()
                                 {
-                                    character_string2 = new TemplateDataItem(temp.BillNo, "#173177"),
-                                    thing6 = new TemplateDataItem(temp.BillName, "#173177"),
-                                    thing5 = new TemplateDataItem(temp.ApproverUserName, "#173177"),
+                                    character_string2 = new TemplateDataItem(billData.BillNo, "#173177"),
+                                    thing6 = new TemplateDataItem(billData.BillName, "#173177"),
+                                    thing5 = new TemplateDataItem(billData.ApproverUserName, "#173177"),
                                     const3 = new TemplateDataItem("审核通过", "#173177")
                                 });
                                 break;
 
                             case "UnAudited":
                                 await _weltenexSendTemplateMessageService.SendAuditResultMessage(
-                                openIdId,
-                                value,
+                                openId,
+                                linkUrl,
                                 new AuditResultTemplateData()
                                 {
-                                    character_string2 = new TemplateDataItem(temp.BillNo, "#173177"),
-                                    thing6 = new TemplateDataItem(temp.BillName, "#173177"),
-                                    thing5 = new TemplateDataItem(temp.ApproverUserName, "#173177"),
+                                    character_string2 = new TemplateDataItem(billData.BillNo, "#173177"),
+                                    thing6 = new TemplateDataItem(billData.BillName, "#173177"),
+                                    thing5 = new TemplateDataItem(billData.ApproverUserName, "#173177"),
                                     const3 = new TemplateDataItem("反审核", "#173177")
                                 });
                                 break;

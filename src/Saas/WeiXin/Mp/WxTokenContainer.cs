@@ -52,14 +52,14 @@ namespace Saas.Weixin.Mp
                     AppSecret = _wechatMpOptions.DefaultAppSecret
                 };
             }
-            SenparcWeixinSettingItem bb;
-            if (TokenContainer.TryGetValue(serviceKey, out bb))
+            SenparcWeixinSettingItem settingItem;
+            if (TokenContainer.TryGetValue(serviceKey, out settingItem))
             {
                 return new WechatMp
                 {
-                    AppId = bb.WeixinAppId,
-                    AppSecret = bb.WeixinAppSecret,
-                    ItemKey = bb.ItemKey
+                    AppId = settingItem.WeixinAppId,
+                    AppSecret = settingItem.WeixinAppSecret,
+                    ItemKey = settingItem.ItemKey
                 };
             }
             throw new Exception($"[{serviceKey}]微信服务不存在!");

@@ -146,22 +146,22 @@ namespace Saas.Weixin.OAuth
         /// 创建二维码
         /// </summary>
         /// <param name="obj"></param>
-        /// <param name="acceaaToken"></param>
+        /// <param name="accessToken"></param>
         /// <returns></returns>
-        private async Task<QrTicket> QrCode(object obj, string acceaaToken)
+        private async Task<QrTicket> QrCode(object obj, string accessToken)
         {
-            string url = string.Format("{0}/cgi-bin/qrcode/create?access_token={1}", Senparc.Weixin.Config.ApiMpHost, acceaaToken);
+            string url = string.Format("{0}/cgi-bin/qrcode/create?access_token={1}", Senparc.Weixin.Config.ApiMpHost, accessToken);
             return await Senparc.Weixin.CommonAPIs.CommonJsonSend.SendAsync<QrTicket>(null, url, obj, Senparc.Weixin.CommonJsonSendType.POST);
         }
         /// <summary>
         /// 发送文本信息
         /// </summary>
         /// <param name="obj"></param>
-        /// <param name="acceaaToken"></param>
+        /// <param name="accessToken"></param>
         /// <returns></returns>
-        private async Task<MessageResult> SendUserMessage(object obj, string acceaaToken)
+        private async Task<MessageResult> SendUserMessage(object obj, string accessToken)
         {
-            var url = string.Format("{0}/cgi-bin/message/custom/send?access_token={1}", Senparc.Weixin.Config.ApiMpHost, acceaaToken);
+            var url = string.Format("{0}/cgi-bin/message/custom/send?access_token={1}", Senparc.Weixin.Config.ApiMpHost, accessToken);
             return await Senparc.Weixin.CommonAPIs.CommonJsonSend.SendAsync<MessageResult>(null, url, obj, Senparc.Weixin.CommonJsonSendType.POST);
         }
         #endregion
