@@ -59,11 +59,9 @@ namespace Mirero.Saas
                     {
                         continue;
                     }
-                    if (userNotification.Notification.Data is BillNotificationData)
+                    if (userNotification.Notification.Data is BillNotificationData billData)
                     {
-                        BillNotificationData billData = (BillNotificationData)userNotification.Notification.Data;
-                        var url = billData.LinkUrl;
-                        var linkUrl = url.WeltenexReplace(new Dictionary<string, string>{
+                        var linkUrl = billData.LinkUrl.WeltenexReplace(new Dictionary<string, string>{
                                    {"MssageLinkHost",_weltenexSendTemplateMessageService.MssageLinkHost},
                                    {"NoticeId",userNotification.Id.ToString()},
                                    {"TenantId",userNotification.TenantId.ToString()},

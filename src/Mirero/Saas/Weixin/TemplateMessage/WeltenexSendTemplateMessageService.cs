@@ -23,7 +23,7 @@ namespace Mirero.Saas.Weixin.TemplateMessage
         /// </summary>
         public string MssageLinkHost { get; private set; }
 
-        public WeltenexSendTemplateMessageService(IWXAuthService iWXAuthService, Microsoft.Extensions.Configuration.IConfiguration appConfiguration)
+        public WeltenexSendTemplateMessageService(IWXAuthService iWXAuthService, IConfiguration appConfiguration)
         {
             AuditNotificationTemplateId = appConfiguration["WeixinTemplate:AuditNotificationTemplateId"];
             AuditResulTemplateId = appConfiguration["WeixinTemplate:AuditResulTemplateId"];
@@ -42,10 +42,9 @@ namespace Mirero.Saas.Weixin.TemplateMessage
         public virtual async Task<SendTemplateMessageResult> SendAuditResultMessage(string openId, string linkUrl, AuditResultTemplateData data, string serviceKey = null)
         {
             var accessToken = await _iWXAuthService.GetWeiXinTokenAsync(serviceKey);
-            var templateId = AuditResulTemplateId;
             return await TemplateApi.SendTemplateMessageAsync(
                         accessToken,openId,
-                        templateId, linkUrl, data);
+                        AuditResulTemplateId, linkUrl, data);
         }
 
         /// <summary>
@@ -59,10 +58,9 @@ namespace Mirero.Saas.Weixin.TemplateMessage
         public virtual async Task<SendTemplateMessageResult> SendAuditNotificationMessage(string openId, string linkUrl, AuditNotificationTemplateData data, string serviceKey = null)
         {
             var accessToken = await _iWXAuthService.GetWeiXinTokenAsync(serviceKey);
-            var templateId = AuditNotificationTemplateId;
             return await TemplateApi.SendTemplateMessageAsync(
                         accessToken, openId,
-                        templateId, linkUrl, data);
+                        AuditNotificationTemplateId, linkUrl, data);
         }
     }
 }
