@@ -10,12 +10,18 @@ namespace Saas.Weixin.OAuth
         /// <summary>
         /// 创建二维码Ticket
         /// </summary>
-        /// <param name="expireSeconds"></param>
-        /// <param name="sceneStr"></param>
-        /// <param name="IsTemporary"></param>
+        /// <param name="expireSeconds">失效时间</param>
+        /// <param name="sceneStr">场景ID或者关注后带有的标志位</param>
+        /// <param name="IsTemporary">临时的还是永久的？</param>
         /// <returns></returns>
         Task<QrTicket> CreateQrCode(int expireSeconds, string sceneStr, bool IsTemporary = true);
 
+        /// <summary>
+        /// 生成二维码，用户扫描使用，
+        /// </summary>
+        /// <param name="expireSeconds">失效时间</param>
+        /// <param name="sceneId">场景类型的场景ID或者关注后带有的标志位</param>
+        /// <param name="IsTemporary">临时的还是永久的？</param>
         Task<QrTicket> CreateQrCode(int expireSeconds, SceneType sceneId, bool IsTemporary = true);
 
 
@@ -51,6 +57,9 @@ namespace Saas.Weixin.OAuth
         /// <returns></returns>
         Task<OAuthUserInfo> Authorize(string code, string serviceKey = null);
 
+        /// <summary>
+        /// 微信接受到的事件后被调用，用户发送消息等
+        /// </summary>
         Task<TextMessage> WxCallBack(TextMessage textMessage);
     }
 }
